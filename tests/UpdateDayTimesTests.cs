@@ -87,7 +87,8 @@ namespace EvteRel.BL.Tests
                 new Message { active = true, start_date = now.AddDays(1), end_date = now.AddDays(2) },
                 new Message { active = false, start_date = now.AddDays(-1), end_date = now.AddDays(1) });
             repository.UpdateDayTimes();
-            Assert.Single(repository.GetMessages(), t => t.end_date > now && t.start_date < now);
+            Message active = Assert.Single(repository.GetMessages());
+            Assert.True(active.start_date < now && active.end_date > now);
         }
 
         [Fact]
