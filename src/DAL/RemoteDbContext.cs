@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using EvteRel.IBL.DAL.Models.Tables;
 using EvteRel.IBL.DAL.StoredProcedures;
 using Microsoft.EntityFrameworkCore;
@@ -20,6 +21,10 @@ namespace EvteRel.BL.DAL
         public DbSet<Time> Times { get; set; } = null!;
         public DbSet<ActivityType> ActivityTypes { get; set; } = null!;
 
+        // Each repository call creates a context, so the server's version is detected once per
+        // connection string rather than with an extra connection every time.
+        private static readonly ConcurrentDictionary<string, ServerVersion> ServerVersions = new();
+
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
             UseMariaDb(optionsBuilder, "REMOTE_DB_CONNECTION");
@@ -32,7 +37,7 @@ namespace EvteRel.BL.DAL
         internal static void UseMariaDb(DbContextOptionsBuilder optionsBuilder, string setting)
         {
             string connectionString = Environment.GetEnvironmentVariable(setting) ?? throw new InvalidOperationException($"{setting} is not set");
-            optionsBuilder.UseMySql(connectionString, ServerVersion.AutoDetect(connectionString));
+            optionsBuilder.UseMySql(connectionString, ServerVersions.GetOrAdd(connectionString, ServerVersion.AutoDetect));
         }
     }
 }
