@@ -261,9 +261,9 @@ namespace EvteRel.BL.Repositories
 
         private static void UpdateActiveMessages(RemoteDbContext context, DateTime todayDate)
         {
-            // Only messages that are currently active are examined, so this step can switch a
-            // message off but never back on.
-            foreach (var message in context.Messages.Where(t => t.active).AsEnumerable())
+            // Inactive messages that have not ended are examined too, so a message switched off
+            // before its start date is switched back on once its dates come.
+            foreach (var message in context.Messages.Where(t => t.active || t.end_date >= todayDate).AsEnumerable())
             {
                 // The comparison uses the current time of day as well as the date, so the bounds
                 // are compared against a full timestamp.

@@ -79,16 +79,18 @@ namespace EvteRel.BL.Tests
         }
 
         [Fact]
-        public void Messages_AreSwitchedOffOutsideTheirDates()
+        public void Messages_AreActiveWithinTheirDatesOnly()
         {
             DateTime now = DateTime.Now;
+            // The last one stands for a message that an earlier run switched off before its start.
             Reset(new Message { active = true, start_date = now.AddDays(-1), end_date = now.AddDays(1) },
                 new Message { active = true, start_date = now.AddDays(-10), end_date = now.AddDays(-1) },
                 new Message { active = true, start_date = now.AddDays(1), end_date = now.AddDays(2) },
                 new Message { active = false, start_date = now.AddDays(-1), end_date = now.AddDays(1) });
             repository.UpdateDayTimes();
-            Message active = Assert.Single(repository.GetMessages());
-            Assert.True(active.start_date < now && active.end_date > now);
+            List<Message> active = repository.GetMessages();
+            Assert.Equal(2, active.Count);
+            Assert.All(active, t => Assert.True(t.start_date < now && t.end_date > now));
         }
 
         [Fact]
