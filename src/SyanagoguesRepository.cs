@@ -83,7 +83,7 @@ namespace EvteRel.BL.Repositories
             }
         }
 
-        public List<EvteRel.IBL.DAL.Models.Tables.Time> GetTimes()
+        public List<Time> GetTimes()
         {
             using (RemoteDbContext context = new RemoteDbContext())
             {
@@ -91,7 +91,7 @@ namespace EvteRel.BL.Repositories
             }
         }
 
-        public async Task<EvteRel.IBL.DAL.Models.Tables.Time> GetDateTimes(string date)
+        public async Task<Time> GetDateTimes(string date)
         {
             using RemoteDbContext context = new RemoteDbContext();
             // Times rows are keyed by the date string, so the caller must pass the same
@@ -107,7 +107,7 @@ namespace EvteRel.BL.Repositories
             }
         }
 
-        public EvteRel.IBL.DAL.Models.Tables.ActivityType? GetActivityType(int id)
+        public ActivityType? GetActivityType(int id)
         {
             using (RemoteDbContext context = new RemoteDbContext())
             {
@@ -150,12 +150,12 @@ namespace EvteRel.BL.Repositories
             {
                 // Only active activities with a time type are loaded; the rest keep their stored
                 // start time.
-                EvteRel.IBL.DAL.Models.Tables.Activity[] activities = context.Activities.Where(t => t.Time_Type != null && t.Active == 1).ToArray();
+                Activity[] activities = context.Activities.Where(t => t.Time_Type != null && t.Active == 1).ToArray();
                 // Find returns null for a date with no Times row, and the later .Value reads then
                 // throw before anything is saved.
-                EvteRel.IBL.DAL.Models.Tables.Time dayTime = context.Times.Find(today.ToString("dd/MM/yyyy"));
-                EvteRel.IBL.DAL.Models.Tables.Time fridayTime = context.Times.Find(nextFriday.ToString("dd/MM/yyyy"));
-                EvteRel.IBL.DAL.Models.Tables.Time shabbatTime = context.Times.Find(nextSaturday.ToString("dd/MM/yyyy"));
+                Time dayTime = context.Times.Find(today.ToString("dd/MM/yyyy"));
+                Time fridayTime = context.Times.Find(nextFriday.ToString("dd/MM/yyyy"));
+                Time shabbatTime = context.Times.Find(nextSaturday.ToString("dd/MM/yyyy"));
                 int[] saturdayActivityTypes = new int[5] { 6, 7, 8, 9, 10 };
                 int[] erevShabatActivityTypes = new int[4] { 8, 9, 10, 11 };
                 int[] erevShabatTimeTypes = new int[2] { 10, 11 };
@@ -197,9 +197,9 @@ namespace EvteRel.BL.Repositories
         /// Fills Details for fixed activity type ids from the Times rows; types with no case here
         /// keep their existing Details.
         /// </summary>
-        private static void UpdateDailyTimes(RemoteDbContext context, EvteRel.IBL.DAL.Models.Tables.Time todayTime, EvteRel.IBL.DAL.Models.Tables.Time saturdayTime, EvteRel.IBL.DAL.Models.Tables.Time fridayTime)
+        private static void UpdateDailyTimes(RemoteDbContext context, Time todayTime, Time saturdayTime, Time fridayTime)
         {
-            foreach (EvteRel.IBL.DAL.Models.Tables.ActivityType activityType in context.ActivityTypes.AsEnumerable())
+            foreach (ActivityType activityType in context.ActivityTypes.AsEnumerable())
             {
                 string time = null;
                 switch (activityType.Id)
@@ -271,7 +271,7 @@ namespace EvteRel.BL.Repositories
             }
         }
 
-        private void CalculateShabbat(EvteRel.IBL.DAL.Models.Tables.Activity[] allSynagogues, int[] saturdayAcitivityTypes, int[] saturdayTimeTypes, EvteRel.IBL.DAL.Models.Tables.Time saturdayTime, EvteRel.IBL.DAL.Models.Tables.Time fridayTime)
+        private void CalculateShabbat(Activity[] allSynagogues, int[] saturdayAcitivityTypes, int[] saturdayTimeTypes, Time saturdayTime, Time fridayTime)
         {
             // Selects activities by activity type; the time type then chooses whether the Saturday
             // or Friday row supplies the base times.
@@ -282,7 +282,7 @@ namespace EvteRel.BL.Repositories
             }
         }
 
-        private void CalculateBeforeAndAfterShabbat(EvteRel.IBL.DAL.Models.Tables.Activity[] allSynagogues, int[] preShabatActivityTypes, int[] erevShabatActivityTypes, int[] erevShabatTimeTypes, EvteRel.IBL.DAL.Models.Tables.Time saturdayTime, EvteRel.IBL.DAL.Models.Tables.Time fridayTime)
+        private void CalculateBeforeAndAfterShabbat(Activity[] allSynagogues, int[] preShabatActivityTypes, int[] erevShabatActivityTypes, int[] erevShabatTimeTypes, Time saturdayTime, Time fridayTime)
         {
             // An activity is picked either by its time type or by its activity type, and the time
             // type then chooses the Saturday or Friday row.
@@ -293,7 +293,7 @@ namespace EvteRel.BL.Repositories
             }
         }
 
-        private void CalculateYemotHol(EvteRel.IBL.DAL.Models.Tables.Activity[] allActivities, int[] saturdayActivityTypes, EvteRel.IBL.DAL.Models.Tables.Time todayTime)
+        private void CalculateYemotHol(Activity[] allActivities, int[] saturdayActivityTypes, Time todayTime)
         {
             // Every loaded activity that is not a Sabbath activity type is based on today's times.
             foreach (var item in allActivities.Where(t => !saturdayActivityTypes.Contains(t.Activity_Type)))
@@ -307,7 +307,7 @@ namespace EvteRel.BL.Repositories
         /// Calc_Value counts as zero. For example, with type 1, sunset 19:30 and Calc_Value 15, the
         /// result is 19:15.
         /// </summary>
-        private TimeSpan GetStartTime(EvteRel.IBL.DAL.Models.Tables.Time dayTime, EvteRel.IBL.DAL.Models.Tables.Activity activity)
+        private TimeSpan GetStartTime(Time dayTime, Activity activity)
         {
             switch (activity.Time_Type)
             {
@@ -374,7 +374,7 @@ namespace EvteRel.BL.Repositories
             {
                 // The whole table is loaded before filtering, so the Section_Id condition runs in
                 // memory.
-                foreach (EvteRel.IBL.DAL.Models.Tables.ActivityType activityType in context.ActivityTypes.ToArray().Where(t => t.Section_Id != 1 || t.Section_Id == 2))
+                foreach (ActivityType activityType in context.ActivityTypes.ToArray().Where(t => t.Section_Id != 1 || t.Section_Id == 2))
                 {
                     // A child menu is active when its own id or its parent's id is listed.
                     activityType.Active = menusToActivate.Contains(activityType.Id) || (activityType.ParentRef.HasValue && menusToActivate.Contains(activityType.ParentRef.Value));
