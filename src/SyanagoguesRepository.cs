@@ -156,11 +156,11 @@ namespace EvteRel.BL.Repositories
                 Time dayTime = context.Times.Find(today.ToString("dd/MM/yyyy"));
                 Time fridayTime = context.Times.Find(nextFriday.ToString("dd/MM/yyyy"));
                 Time shabbatTime = context.Times.Find(nextSaturday.ToString("dd/MM/yyyy"));
-                int[] saturdayActivityTypes = new int[5] { 6, 7, 8, 9, 10 };
-                int[] erevShabatActivityTypes = new int[4] { 8, 9, 10, 11 };
-                int[] erevShabatTimeTypes = new int[2] { 10, 11 };
-                int[] saturdayTimeTypes = new int[3] { 8, 9, 10 };
-                int[] preShabatActivityTypes = new int[2] { 6, 7 };
+                int[] saturdayActivityTypes = new int[] { 6, 7, 8, 9, 10 };
+                int[] erevShabatActivityTypes = new int[] { 8, 9, 10, 11 };
+                int[] erevShabatTimeTypes = new int[] { 10, 11 };
+                int[] saturdayTimeTypes = new int[] { 8, 9, 10 };
+                int[] preShabatActivityTypes = new int[] { 6, 7 };
                 // Weekday activities are computed from today's row; Sabbath-related ones come from
                 // the Friday or Saturday rows in the next two calls.
                 CalculateYemotHol(activities, saturdayActivityTypes, dayTime);
@@ -222,7 +222,7 @@ namespace EvteRel.BL.Repositories
                         time = todayTime.KeriatShema_Gra!.Value.ToString(@"hh\:mm");
                         break;
                     case 77:
-                        time = todayTime!.BirkotKeriatShema!.Value.ToString(@"hh\:mm");
+                        time = todayTime.BirkotKeriatShema!.Value.ToString(@"hh\:mm");
                         break;
                     case 78:
                         time = saturdayTime.Hatsot!;
@@ -237,19 +237,19 @@ namespace EvteRel.BL.Repositories
                         time = saturdayTime.PlagMinha!;
                         break;
                     case 82:
-                        time = todayTime!.Sunset!.Value.ToString(@"hh\:mm");
+                        time = todayTime.Sunset!.Value.ToString(@"hh\:mm");
                         break;
                     case 83:
-                        time = todayTime!.TzetHakohavim!.Value.ToString(@"hh\:mm");
+                        time = todayTime.TzetHakohavim!.Value.ToString(@"hh\:mm");
                         break;
                     case 84:
-                        time = saturdayTime!.Motzash!.Value.ToString(@"hh\:mm");
+                        time = saturdayTime.Motzash!.Value.ToString(@"hh\:mm");
                         break;
                     case 85:
-                        time = saturdayTime!.RabenuTam!;
+                        time = saturdayTime.RabenuTam!;
                         break;
                     case 86:
-                        time = fridayTime!.HadlakatNerot!.Value.ToString(@"hh\:mm");
+                        time = fridayTime.HadlakatNerot!.Value.ToString(@"hh\:mm");
                         break;
                 }
                 if (time != null)
