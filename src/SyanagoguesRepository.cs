@@ -157,15 +157,15 @@ namespace EvteRel.BL.Repositories
                 Time fridayTime = context.Times.Find(nextFriday.ToString("dd/MM/yyyy"));
                 Time shabbatTime = context.Times.Find(nextSaturday.ToString("dd/MM/yyyy"));
                 int[] saturdayActivityTypes = new int[] { 6, 7, 8, 9, 10 };
-                int[] erevShabatActivityTypes = new int[] { 8, 9, 10, 11 };
-                int[] erevShabatTimeTypes = new int[] { 10, 11 };
-                int[] saturdayTimeTypes = new int[] { 8, 9, 10 };
+                int[] shabbatTimeTypes = new int[] { 8, 9, 10, 11 };
+                int[] saturdayTimeTypes = new int[] { 10, 11 };
+                int[] shabbatDayActivityTypes = new int[] { 8, 9, 10 };
                 int[] preShabatActivityTypes = new int[] { 6, 7 };
                 // Weekday activities are computed from today's row; Sabbath-related ones come from
                 // the Friday or Saturday rows in the next two calls.
                 CalculateYemotHol(activities, saturdayActivityTypes, dayTime);
-                CalculateBeforeAndAfterShabbat(activities, erevShabatActivityTypes, preShabatActivityTypes, erevShabatTimeTypes, shabbatTime, fridayTime);
-                CalculateShabbat(activities, saturdayTimeTypes, erevShabatTimeTypes, shabbatTime, fridayTime);
+                CalculateBeforeAndAfterShabbat(activities, shabbatTimeTypes, preShabatActivityTypes, saturdayTimeTypes, shabbatTime, fridayTime);
+                CalculateShabbat(activities, shabbatDayActivityTypes, saturdayTimeTypes, shabbatTime, fridayTime);
                 UpdateActiveMessages(context, today);
                 UpdateDailyTimes(context, dayTime, shabbatTime, fridayTime);
                 UpdateLastUpdateDayTimes(context);
@@ -271,24 +271,24 @@ namespace EvteRel.BL.Repositories
             }
         }
 
-        private void CalculateShabbat(Activity[] allSynagogues, int[] saturdayAcitivityTypes, int[] saturdayTimeTypes, Time saturdayTime, Time fridayTime)
+        private void CalculateShabbat(Activity[] allActivities, int[] shabbatDayActivityTypes, int[] saturdayTimeTypes, Time saturdayTime, Time fridayTime)
         {
             // Selects activities by activity type; the time type then chooses whether the Saturday
             // or Friday row supplies the base times.
-            foreach (var item in allSynagogues.Where(t => saturdayAcitivityTypes.Contains(t.Activity_Type)))
+            foreach (var item in allActivities.Where(t => shabbatDayActivityTypes.Contains(t.Activity_Type)))
             {
                 var time = saturdayTimeTypes.Contains(item.Time_Type!.Value) ? saturdayTime : fridayTime;
                 item.Start_Time = GetStartTime(time, item);
             }
         }
 
-        private void CalculateBeforeAndAfterShabbat(Activity[] allSynagogues, int[] preShabatActivityTypes, int[] erevShabatActivityTypes, int[] erevShabatTimeTypes, Time saturdayTime, Time fridayTime)
+        private void CalculateBeforeAndAfterShabbat(Activity[] allActivities, int[] shabbatTimeTypes, int[] preShabatActivityTypes, int[] saturdayTimeTypes, Time saturdayTime, Time fridayTime)
         {
             // An activity is picked either by its time type or by its activity type, and the time
             // type then chooses the Saturday or Friday row.
-            foreach (var item in allSynagogues.Where(t => preShabatActivityTypes.Contains(t.Time_Type!.Value) || erevShabatActivityTypes.Contains(t.Activity_Type)))
+            foreach (var item in allActivities.Where(t => shabbatTimeTypes.Contains(t.Time_Type!.Value) || preShabatActivityTypes.Contains(t.Activity_Type)))
             {
-                var time = erevShabatTimeTypes.Contains(item.Time_Type!.Value) ? saturdayTime : fridayTime;
+                var time = saturdayTimeTypes.Contains(item.Time_Type!.Value) ? saturdayTime : fridayTime;
                 item.Start_Time = GetStartTime(time, item);
             }
         }
